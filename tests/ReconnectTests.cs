@@ -1,0 +1,78 @@
+using System;
+using System.Runtime.InteropServices;
+using Midas;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace KNmPelrelioBD.Tests
+{
+    /// <summary>The first call after the stand-in stopped and started again on the same port.</summary>
+    public class ReconnectTests : IDisposable
+    {
+        readonly StandIn standIn = new StandIn();
+        readonly KNmPelrelio server;
+        readonly IAppServer appServer;
+        object data;
+        string error;
+
+        public ReconnectTests()
+        {
+            server = standIn.LoggedIn();
+            appServer = server;
+            standIn.Stop();
+            standIn.Start();
+        }
+
+        [Fact]
+        public void EjecutarSQL_runs_again_on_a_new_channel_after_a_fresh_login()
+        {
+            Assert.Equal(1, server.EjecutarSQL(new object[] { "SELECT 1" }, out data, out error));
+            Assert.Equal(new object[] { "SELECT 1" }, data);
+            Assert.True(standIn.Printed("ProgramLogin(ana)"));
+        }
+
+        [Fact]
+        public void AS_GetRecords_runs_again_on_a_new_channel()
+        {
+            object parameters = "a";
+            object owner = "dueño";
+            int recsOut;
+            Assert.Equal("Clientes|5|0|SELECT|a|dueño", appServer.AS_GetRecords("Clientes", 5, out recsOut, 0, "SELECT", ref parameters, ref owner));
+        }
+
+        [Fact]
+        public void AS_ApplyUpdates_runs_again_on_a_new_channel()
+        {
+            object owner = "dueño";
+            int errorCount;
+            Assert.Equal(DBNull.Value, appServer.AS_ApplyUpdates("Clientes", "delta", 0, out errorCount, ref owner));
+            Assert.True(standIn.Printed("AS_ApplyUpdates(Clientes|delta|0|dueño)"));
+        }
+
+        [Fact]
+        public void ProgramLogin_returns_0_with_the_failure_text()
+        {
+            Assert.Equal(0, server.ProgramLogin(new object[] { "ana" }, out data, out error));
+            Assert.NotEqual("", error);
+            Assert.Equal(0, data);
+        }
+
+        [Fact]
+        public void AS_Execute_and_BuscarFechaServidor_are_not_retried()
+        {
+            object parameters = "p";
+            object owner = "dueño";
+            Assert.Throws<COMException>(() => appServer.AS_Execute("Pedidos", "UPDATE", ref parameters, ref owner));
+            standIn.Stop();
+            standIn.Start();
+            Assert.Throws<COMException>(() => server.BuscarFechaServidor());
+        }
+
+        public void Dispose()
+        {
+            server.Dispose();
+            standIn.Dispose();
+        }
+    }
+}
