@@ -63,11 +63,11 @@ namespace KNmPelrelioBD
         {
             Set_Appserver(g_valueA, g_valueB);
 
-            // A connection or timeout failure during this login returns 0 from ProgramLogin and is
-            // not raised here, so the retry that follows runs on the new channel anyway.
             int li_rc = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
 
-            if (li_rc == 1)
+            // ProgramLogin reports a connection or timeout failure as 0, with the boxed 0 in place
+            // of the output array; that is raised too, so no retry runs without a login.
+            if (li_rc == 1 || g_data_out is int)
             {
                 throw new COMException(g_Txterror);
             }
@@ -77,13 +77,18 @@ namespace KNmPelrelioBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Replaces the proxy without closing the previous one; only Dispose closes or aborts a
-            // channel.
+            // Aborts the proxy it replaces, so a faulted channel and its connection are released.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new KactusDiscovery.ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
         }
         /// <summary>
-        /// Retries once after a connection or timeout failure, on a rebuilt channel with a fresh
-        /// login. A second failure in the retry is not caught here and reaches the COM caller as
+        /// After a connection or timeout failure the channel is rebuilt with a fresh login. The
+        /// Delta is sent again only when the channel had faulted before the call went out; else
+        /// the server may already have applied it, and the failure is raised with the inactivity
+        /// message. A second failure in the retry is not caught here and reaches the COM caller as
         /// the raw exception.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -109,8 +114,10 @@ namespace KNmPelrelioBD
             {
                 InicializaServer();
 
-                // The retry sends the same Delta again, so if the first call reached the server
-                // before failing, the updates may be applied twice.
+                if (!(ex is CommunicationObjectFaultedException))
+                {
+                    throw new COMException(ex.GetType().FullName + Message);
+                }
                 vl_AS_ApplyUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
                 if (vl_AS_ApplyUpdates == null)
@@ -123,13 +130,7 @@ namespace KNmPelrelioBD
             {
                 InicializaServer();
 
-                vl_AS_ApplyUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (vl_AS_ApplyUpdates == null)
-                {
-                    return System.DBNull.Value;
-                }
-                return vl_AS_ApplyUpdates;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -237,7 +238,7 @@ namespace KNmPelrelioBD
             }
             catch (TimeoutException ex)
             {
-                // Unlike the record calls, a timeout here is not retried; it is reported with the
+                // Unlike AS_GetRecords, a timeout here is not retried; it is reported with the
                 // inactivity message.
                 throw new COMException(ex.GetType().FullName + Message);
             }
@@ -589,9 +590,10 @@ namespace KNmPelrelioBD
         }
 
         /// <summary>
-        /// Connection and timeout failures are retried once after reconnecting and logging in. The
-        /// cast is repeated inside each handler because locals from the try block are out of scope
-        /// there.
+        /// Connection and timeout failures reconnect and log in again. The statement runs again
+        /// only when the channel had faulted before the call went out; else it may already have
+        /// run, and the failure is raised with the inactivity message. The cast is repeated inside
+        /// the handler because locals from the try block are out of scope there.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -616,12 +618,15 @@ namespace KNmPelrelioBD
 
                 InicializaServer();
 
+                if (!(ex is CommunicationObjectFaultedException))
+                {
+                    throw new COMException(ex.GetType().FullName + "  " + Message);
+                }
+
                 object[] data_in = (object[])pDataIN;
 
                 object[] data_out;
 
-                // Runs the statement again, so a statement that completed before the connection
-                // failed runs twice.
                 int resultado = com.EjecutarSQL(data_in, out data_out, out pStError);
 
                 pDataOUT = data_out;
@@ -634,15 +639,7 @@ namespace KNmPelrelioBD
 
                 InicializaServer();
 
-                object[] data_in = (object[])pDataIN;
-
-                object[] data_out;
-
-                int resultado = com.EjecutarSQL(data_in, out data_out, out pStError);
-
-                pDataOUT = data_out;
-
-                return resultado;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
 
             }
             catch (Exception ex)

@@ -25,11 +25,13 @@ namespace KNmPelrelioBD.Tests
         }
 
         [Fact]
-        public void EjecutarSQL_runs_again_on_a_new_channel_after_a_fresh_login()
+        public void EjecutarSQL_is_not_run_twice_but_the_next_call_runs_after_a_fresh_login()
         {
-            Assert.Equal(1, server.EjecutarSQL(new object[] { "SELECT 1" }, out data, out error));
-            Assert.Equal(new object[] { "SELECT 1" }, data);
+            Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "SELECT 1" }, out data, out error));
             Assert.True(standIn.Printed("ProgramLogin(ana)"));
+            Assert.Equal(1, server.EjecutarSQL(new object[] { "SELECT 2" }, out data, out error));
+            Assert.Equal(new object[] { "SELECT 2" }, data);
+            Assert.False(standIn.Printed("EjecutarSQL(SELECT 1)"));
         }
 
         [Fact]
@@ -42,12 +44,14 @@ namespace KNmPelrelioBD.Tests
         }
 
         [Fact]
-        public void AS_ApplyUpdates_runs_again_on_a_new_channel()
+        public void AS_ApplyUpdates_does_not_send_the_delta_twice()
         {
             object owner = "dueño";
             int errorCount;
-            Assert.Equal(DBNull.Value, appServer.AS_ApplyUpdates("Clientes", "delta", 0, out errorCount, ref owner));
-            Assert.True(standIn.Printed("AS_ApplyUpdates(Clientes|delta|0|dueño)"));
+            Assert.Throws<COMException>(() => appServer.AS_ApplyUpdates("Clientes", "delta", 0, out errorCount, ref owner));
+            Assert.Equal(DBNull.Value, appServer.AS_ApplyUpdates("Clientes", "delta 2", 0, out errorCount, ref owner));
+            Assert.True(standIn.Printed("AS_ApplyUpdates(Clientes|delta 2|0|dueño)"));
+            Assert.False(standIn.Printed("AS_ApplyUpdates(Clientes|delta|0|dueño)"));
         }
 
         [Fact]
