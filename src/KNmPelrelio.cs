@@ -182,7 +182,7 @@ namespace KNmPelrelioBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
 
@@ -192,7 +192,7 @@ namespace KNmPelrelioBD
 
                 return vl_AS_GetRecords;
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
 
@@ -230,7 +230,7 @@ namespace KNmPelrelioBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
 
@@ -257,7 +257,7 @@ namespace KNmPelrelioBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
 
@@ -282,7 +282,7 @@ namespace KNmPelrelioBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
 
@@ -307,7 +307,7 @@ namespace KNmPelrelioBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
 
