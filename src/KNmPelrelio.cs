@@ -154,9 +154,8 @@ namespace KNmPelrelioBD
             }
             object[] new_params;
 
-            // The DBNull test is redundant after the check above but harmless; an object[] is
-            // passed through as it is.
-            if ((Params is object[]) && (!(Params is DBNull)))
+            // An object[] is passed through as it is.
+            if (Params is object[])
             {
                 new_params = (object[])Params;
             }
