@@ -82,7 +82,7 @@ namespace KNmPelrelioBD
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new KactusDiscovery.ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
         }
         /// <summary>
         /// After a connection or timeout failure the channel is rebuilt with a fresh login. The
@@ -102,7 +102,7 @@ namespace KNmPelrelioBD
                 // A null result goes back to COM as DBNull.Value, not as an empty object.
                 if (vl_AS_ApplyUpdates == null)
                 {
-                    return System.DBNull.Value;
+                    return DBNull.Value;
                 }
                 return vl_AS_ApplyUpdates;
             }
@@ -122,7 +122,7 @@ namespace KNmPelrelioBD
 
                 if (vl_AS_ApplyUpdates == null)
                 {
-                    return System.DBNull.Value;
+                    return DBNull.Value;
                 }
                 return vl_AS_ApplyUpdates;
             }
