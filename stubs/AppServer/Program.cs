@@ -15,8 +15,6 @@ namespace AppServer
         public static string[] Providers = new string[0];
 
         string user;
-        string codProg;
-        object[] empresa;
 
         static string Text(object value)
         {
@@ -75,13 +73,11 @@ namespace AppServer
         public void ActualizarSalidas(string pStCodProg)
         {
             Served("ActualizarSalidas", pStCodProg);
-            codProg = pStCodProg;
         }
 
         public void AsignaEmpresa(object[] pDataIN)
         {
             Served("AsignaEmpresa", (object)pDataIN);
-            empresa = pDataIN;
         }
 
         public void BuscarPathProgramaArreglo(object[] pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object[] pDataOUT)
